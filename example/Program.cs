@@ -53,6 +53,9 @@ public static class Game
         var music = new GameObject("AudioManager");
         music.AddComponent<AudioSource>();
         Set(music.AddComponent<AudioManager>(), "levelBGM", new[] { Clip("level1"), Clip("level2"), Clip("level3") });
+        var coin = Thing("Coin", trigger: true);
+        coin.AddComponent<Animator>();
+        Set(coin.AddComponent<CoinPickup>(), "coinPickupSFX", Clip("coin"));
         var exit = Thing("Exit", tag: "Exit", trigger: true);
         exit.AddComponent<LevelExit>();
         exit.AddComponent<Animator>();
@@ -81,7 +84,6 @@ public static class Game
         var enemy = Thing("Enemy", "Enemies", "Enemy", true);
         enemy.AddComponent<EnemyMovement>();
         enemy.AddComponent<Rigidbody2D>();
-        Set(Thing("Coin", trigger: true).AddComponent<CoinPickup>(), "coinPickupSFX", Clip("coin"));
         Thing("Ground", "Ground");
         Thing("Ladder", "ClimbLadder", trigger: true);
         Thing("Spikes", "Hazards");

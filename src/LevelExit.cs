@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Each trigger entry either destroys the found Animator or, once that is gone, fires "Ending".
+/// A trigger entry destroys the found Animator while it is there; after that, one entry fires "Ending" on
+/// the exit's own Animator.
 /// </summary>
 public class LevelExit : MonoBehaviour
 {
@@ -10,8 +11,8 @@ public class LevelExit : MonoBehaviour
     Animator myAnimator;
     void Start()
     {
-        myAnimator = FindObjectOfType<Animator>();
-        // Both fields take the same first Animator found in the scene.
+        myAnimator = GetComponent<Animator>();
+        // Takes the first Animator found in the scene.
         coins = FindObjectOfType<Animator>();
     }
 
@@ -19,7 +20,7 @@ public class LevelExit : MonoBehaviour
         if (coins != null) {
             Destroy(coins);
         }
-        else {
+        else if (myAnimator != null) {
             myAnimator.SetTrigger("Ending");
             myAnimator = null;
         }

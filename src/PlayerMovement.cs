@@ -65,7 +65,7 @@ public class PlayerMovement : MonoBehaviour
     }
 
     void OnTriggerEnter2D(Collider2D other) {
-        if (other.tag == "Exit") {
+        if (other.tag == "Exit" && !isExit) {
             // Set first so Update and input handlers stop at once while the exit coroutines run.
             isExit = true;
             StartCoroutine(StageExit());

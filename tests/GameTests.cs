@@ -175,15 +175,17 @@ public class GameTests
     }
 
     [Fact]
-    public void ExitRemovesItsAnimatorFirstAndFiresEndingOnItNext()
+    public void ExitRemovesTheFoundAnimatorFirstAndFiresEndingOnItsOwnNext()
     {
         Run("click START");
-        var animator = Find<Animator>("Exit");
+        var found = Find<Animator>("Coin");
+        var own = Find<Animator>("Exit");
         Run("touch body Exit");
-        Assert.True(animator == null);
-        Assert.False(animator.GetBool("Ending"));
+        Assert.True(found == null);
+        Assert.False(own.GetBool("Ending"));
         Run("leave body Exit", "touch body Exit");
-        Assert.True(animator.GetBool("Ending"));
+        Assert.True(own != null && own.GetBool("Ending"));
+        Assert.StartsWith("scene 1 ", Run("leave body Exit", "touch body Exit"));
     }
 
     [Fact]
