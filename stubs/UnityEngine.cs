@@ -201,7 +201,6 @@ public class BoxCollider2D : Collider2D { }
 public class Collision2D
 {
     public Collider2D collider;
-    public GameObject gameObject => collider.gameObject;
 }
 
 public class Animator : Behaviour
@@ -224,8 +223,7 @@ public class Animation : Behaviour
 public class AudioSource : Behaviour
 {
     public AudioClip clip;
-    public bool isPlaying;
-    public void Play() { isPlaying = true; Console.WriteLine("music: " + clip.name); }
+    public void Play() => Console.WriteLine("music: " + clip.name);
     public void PlayOneShot(AudioClip clip) => Console.WriteLine("sound: " + clip.name);
     public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) => Console.WriteLine("sound: " + clip.name);
 }
