@@ -14,7 +14,7 @@ public class CoinPickup : MonoBehaviour
     {
         // Guards against a second trigger in the same frame before Destroy takes effect.
         if (!wasCollected) {
-            FindObjectOfType<GameSession>().AddToScroe(addScore);
+            FindObjectOfType<GameSession>().AddToScore(addScore);
             wasCollected = true;
         }
         AudioSource.PlayClipAtPoint(coinPickupSFX, Camera.main.transform.position);

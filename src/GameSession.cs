@@ -39,7 +39,7 @@ public class GameSession : MonoBehaviour
         }
     }
 
-    public void AddToScroe(int addScore)
+    public void AddToScore(int addScore)
     {
         playerScore += addScore;
     }

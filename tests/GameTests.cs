@@ -197,7 +197,7 @@ public class GameTests
         Assert.Equal(new[] { session }, Object.FindObjectsOfType<GameSession>());
         Assert.Single(Object.FindObjectsOfType<Canvas>());
         Assert.Single(Object.FindObjectsOfType<Image>());
-        session.AddToScroe(2);
+        session.AddToScore(2);
         Assert.Contains("Score : 3", Run("wait 0.1"));
     }
 }
