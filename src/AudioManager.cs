@@ -9,7 +9,7 @@ public class AudioManager : MonoBehaviour
 {
     [SerializeField] AudioClip[] levelBGM;
     AudioSource bgm;
-    int currentSceneIndex, temp;
+    int currentSceneIndex;
 
     int level_BGM_Index = 1;
 
@@ -25,14 +25,13 @@ public class AudioManager : MonoBehaviour
         bgm = GetComponent<AudioSource>();
         currentSceneIndex = SceneManager.GetActiveScene().buildIndex;
 
-        temp = currentSceneIndex;
-        isNextScene = temp;
+        awakeSceneIndex = currentSceneIndex;
 
         // Scene N plays levelBGM[N - 1]; build index 0 would read index -1.
         bgm.clip = levelBGM[currentSceneIndex - level_BGM_Index];
         bgm.Play();
 
-        if (currentSceneIndex != isNextScene) {
+        if (currentSceneIndex != awakeSceneIndex) {
             Destroy(this.gameObject);
         }
     }
@@ -49,5 +48,5 @@ public class AudioManager : MonoBehaviour
     }
 
     static AudioManager instance;
-    int isNextScene;
+    int awakeSceneIndex;
 }
