@@ -51,7 +51,7 @@ public class GameSession : MonoBehaviour
         }
         else
         {
-            CallReLoadLevel();
+            CallReLoadFirstLevel();
         }
     }
 
@@ -61,9 +61,9 @@ public class GameSession : MonoBehaviour
         StartCoroutine(ReLoadLevel());
     }
 
-    void CallReLoadLevel() {
+    void CallReLoadFirstLevel() {
         StartCoroutine(PlusFillPanel());
-        StartCoroutine(ReLoadZero());
+        StartCoroutine(ReLoadFirstLevel());
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class GameSession : MonoBehaviour
 
     }
 
-    IEnumerator ReLoadZero() {
+    IEnumerator ReLoadFirstLevel() {
         yield return new WaitForSecondsRealtime(levelLoadDelay);
         SceneManager.LoadScene(firstLevel);
         // Reset after LoadScene is queued; the load happens at the end of the frame, so the new

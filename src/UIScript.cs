@@ -33,7 +33,7 @@ public class UIScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Read every frame so resets from ReLoadZero appear with no event.
+        // Read every frame so resets from ReLoadFirstLevel appear with no event.
         playerLives = gameSession.playerLives;
         playerScore = gameSession.playerScore;
         livesText.text = "Lives : " + playerLives.ToString();
